@@ -1,0 +1,11 @@
+namespace Dorveren.Security.Cryptography
+{
+	public static class Common
+	{
+		public static byte[] ConvertToBytes(string data)
+		{
+			var encoding = new System.Text.ASCIIEncoding();
+			return encoding.GetBytes(data);
+		}
+	}
+}

@@ -1,0 +1,222 @@
+namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
+{
+	using System;
+	using System.IO;
+	using System.Security.Cryptography;
+
+	public class TripleDESEncryption : IEncryptionAlgorithm
+	{
+		#region Fields
+
+		string _keyPrefix = "PREFIX0000";
+		string _keySuffix = "SUFFIX0000";
+		uint _keySeed;
+
+		#endregion
+
+		#region Constructors
+
+		public TripleDESEncryption()
+		{
+		}
+
+		#endregion
+
+		#region Properties
+
+		public virtual uint KeySeed
+		{
+			get { return _keySeed; }
+			set { _keySeed = value; }
+		}
+
+		public virtual string KeyPrefix
+		{
+			get { return _keyPrefix; }
+			set { _keyPrefix = value; }
+		}
+
+		public virtual string KeySuffix
+		{
+			get { return _keySuffix; }
+			set { _keySuffix = value; }
+		}
+
+		#endregion
+
+		#region IEncryptionAlgorithm Members
+
+		public string Encrypt(string data)
+		{
+			return Encrypt(data, KeySeed);
+		}
+		public string Decrypt(string data)
+		{
+			return Decrypt(data, KeySeed);
+		}
+
+		public string EncryptedPrefix
+		{
+			get;
+			set;
+		}
+		#endregion
+
+		#region IConfiguration Members
+
+		public void SetConfiguration(string configuration)
+		{
+			// no implementation
+		}
+
+		#endregion
+
+		#region Methods
+
+		public string Encrypt(string data, uint keySeed)
+		{
+			byte[] desKey = GetKey(keySeed);
+			byte[] desIV = GetIV(keySeed);
+			int len = data.Length;
+			byte[] input = new byte[len];
+			for (int i = 0; i < len; i++)
+			{
+				input[i] = (byte)data[i];
+			}
+
+			byte[] resultByte = EncryptData(input, desKey, desIV);
+			return ByteToString(resultByte);
+		}
+
+		public string Decrypt(string encryptedData, uint keySeed)
+		{
+			string result = null;
+			byte[] desKey = GetKey(keySeed);
+			byte[] desIV = GetIV(keySeed);
+
+			byte[] input = StringToByte(encryptedData);
+			foreach (byte b in DecryptData(input, desKey, desIV))
+			{
+				char c = (char)b;
+				result += c;
+			}
+
+			return result;
+		}
+
+		private byte[] EncryptData(byte[] input, byte[] desKey, byte[] desIV)
+		{
+			byte[] result = null;
+			MemoryStream ms = new MemoryStream();
+			TripleDESCryptoServiceProvider tDESProvider = new TripleDESCryptoServiceProvider();
+			CryptoStream cs = new CryptoStream(ms, tDESProvider.CreateEncryptor(desKey, desIV), CryptoStreamMode.Write);
+			cs.Write(input, 0, input.Length);
+			cs.Close();
+
+			result = ms.ToArray();
+			return result;
+		}
+
+		private byte[] DecryptData(byte[] input, byte[] desKey, byte[] desIV)
+		{
+			byte[] result = null;
+			MemoryStream ms = new MemoryStream();
+			TripleDESCryptoServiceProvider tDESProvider = new TripleDESCryptoServiceProvider();
+			CryptoStream cs = new CryptoStream(ms, tDESProvider.CreateDecryptor(desKey, desIV), CryptoStreamMode.Write);
+			cs.Write(input, 0, input.Length);
+			cs.Close();
+
+			result = ms.ToArray();
+			return result;
+		}
+
+		private byte[] GetKey(uint keySeed)
+		{
+			string prefix = this.KeyPrefix;
+			string key = this.KeySuffix;
+			byte[] result = new byte[24];
+			for (int i = 0; i < prefix.Length; i++)
+			{
+				result[i] = (byte)prefix[i];
+			}
+
+			int j = prefix.Length;
+			byte[] bytes = UintToByte(keySeed);
+			for (int i = 0; i < 4; i++)
+			{
+				result[i + j] = bytes[i];
+			}
+
+			j += 4;
+			int length = key.Length;
+			for (int i = 0; i < length; i++)
+			{
+				result[i + j] = (byte)key[i];
+			}
+
+			return result;
+		}
+
+		private byte[] GetIV(uint keySeed)
+		{
+			byte[] myIV = new byte[8];
+			byte[] bytes = UintToByte(keySeed);
+			int i = 0;
+
+			myIV[0] = 0;
+
+			for (i = 0; i < 4; ++i)
+				myIV[(i + 1)] = bytes[i];
+
+			for (i = 0; i < 3; ++i)
+				myIV[(i + 5)] = 0;
+
+			return myIV;
+		}
+
+		private byte[] UintToByte(uint u)
+		{
+			byte[] bytes = new byte[4];
+			uint tmp;
+
+			for (int i = 0; i < 4; ++i)
+			{
+				tmp = u;
+				tmp >>= i;
+				tmp &= 0xFF;
+				bytes[(3 - i)] = System.Convert.ToByte(tmp);
+			}
+
+			return bytes;
+		}
+
+		string ByteToString(byte[] myByte)
+		{
+			string ret = null;
+			try
+			{
+				ret = System.Convert.ToBase64String(myByte, 0, myByte.Length);
+			}
+			catch (System.ArgumentNullException)
+			{
+				return null;
+			}
+			return ret;
+		}
+
+		byte[] StringToByte(string myString)
+		{
+			byte[] ret = null;
+			try
+			{
+				ret = System.Convert.FromBase64String(myString);
+			}
+			catch (System.ArgumentNullException)
+			{
+				return null;
+			}
+			return ret;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,7 @@
+namespace Dorveren.Security.Cryptography
+{
+	public interface IConfiguration
+	{
+		void SetConfiguration(string configuration);
+	}
+}

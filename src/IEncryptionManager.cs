@@ -1,0 +1,9 @@
+namespace Dorveren.Security.Cryptography
+{
+	public interface IEncryptionManager : IConfiguration
+	{
+		string Encrypt(string data);
+
+		string Decrypt(string encryptedData);
+	}
+}
