@@ -15,7 +15,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 		const string Delimeter = "|||";
 		const string DefaultEncryptedPrefix = "encrypted:";
 
-		string _rsaKey = "<RSAKeyValue><Modulus>MODULUS_PLACEHOLDER</Modulus><Exponent>EXPONENT_PLACEHOLDER</Exponent><P>P_PLACEHOLDER</P><Q>Q_PLACEHOLDER</Q><DP>DP_PLACEHOLDER</DP><DQ>DQ_PLACEHOLDER</DQ><InverseQ>INVERSEQ_PLACEHOLDER</InverseQ><D>D_PLACEHOLDER</D></RSAKeyValue>";
+		string _rsaKey = "<RSAKeyValue><Modulus>0ii8tE2M4V2yumEUzgtFw0gNnTXZUBoQXa4joKFet5nqxmWHtdBRjhZj7Rzh+Y/L45EIRBd5e74kVYZ74KWAFMjDabO7v+1KUCItTwyaLo9AaUDEggMcQQAusdEBqKdE5zauiJNp6eFEhhE290P/Td/PUmErl4++PKkC+8sYeVs=</Modulus><Exponent>AQAB</Exponent><P>0joh2NSKCmHTv6iGY4+j54IzEiH74UHdpZAZ4A04BLZAuUo2Ya9tE3iezMZIuQu8re7UHK4IibueisqkLpNM0w==</P><Q>/+rRRVDJ5IbEn2a29OEDgryyA0KkKP037qcvMB/xDu2RSPPGWsqN2WGSoR4DtD4dk7jCQmS9yMGNAfx1BYesWQ==</Q><DP>ipNHPGbdl3pk2jF8ZKSKplBs2ccNAa8pK7mRVN9hzblVcM46iqnYfL1F8DXEOjZCaWTE7SLK/f9uwo5RK2JtgQ==</DP><DQ>TGJhDghcCkqzW0SELTkQHDCIDXMRnm5eCGx8KCgQgj0kVRr1xFma1xxJcK+NuXmkyFeoG7sH7mje1o3su7bQGQ==</DQ><InverseQ>Go1zYyqDv7AmL6UZJIf44zrE8TD6r+auJvCqc6jhC7Qbrll4QP3EP/1YyhrWl3/2unhLM14bny1fj0Rp4qKF9A==</InverseQ><D>zo+pwlJC+TPeOuC20To1LJbCgtXtrZSgp2NEs1pIvY80OiKK/AIwVsbdGq570Y4rqZXgmQS1rBGcps9TLN+efYUXBZlLywOxyiumf2IkOyf9UIpNaM7xm/83oyd89ZQGDNCJGnl9RNHJPT12QGJe4K//gARTnj1lmcq1daZQrdE=</D></RSAKeyValue>";
 		string _encryptedPrefix = "";
 
 		#endregion
