@@ -16,7 +16,7 @@ namespace Dorveren.Security.Cryptography.HashAlgorithms
 			var sb = new StringBuilder();
 			for(int i = 0; i < hash.Length; i++)
 			{
-				sb.Append(hash[i].ToString("X"));
+				sb.Append(hash[i].ToString("X2"));
 			}
 			return sb.ToString();
 		}
