@@ -44,7 +44,7 @@ namespace Dorveren.Security.Cryptography.HashAlgorithms
 			var buffer = new byte[0];
 			if (stream != null)
 			{
-				buffer = stream.GetBuffer();
+				buffer = stream.ToArray();
 			}
 			return buffer;
 		}
