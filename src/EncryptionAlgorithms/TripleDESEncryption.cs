@@ -182,7 +182,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 			for (int i = 0; i < 4; ++i)
 			{
 				tmp = u;
-				tmp >>= i;
+				tmp >>= i * 8;
 				tmp &= 0xFF;
 				bytes[(3 - i)] = System.Convert.ToByte(tmp);
 			}
