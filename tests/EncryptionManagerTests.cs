@@ -80,7 +80,7 @@ namespace Dorveren.Security.Cryptography.Tests
 		public void Refusals()
 		{
 			Assert.Throws<ArgumentNullException>(() => new EncryptionManager<RSAEncryption>().Decrypt(""));
-			Assert.Throws<ArgumentNullException>(() => new RSAEncryption().EncryptedPrefix = "");
+			Assert.Throws<ArgumentNullException>(() => new EncryptionManager<RSAEncryption>().Algorithm.EncryptedPrefix = "");
 			Assert.Throws<ArgumentNullException>(() => new EncryptionManager<IEncryptionAlgorithm>(null));
 
 			var exception = Assert.Throws<Exception>(() => new EncryptionManager<IOtherEncryptionAlgorithm>());
