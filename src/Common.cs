@@ -4,7 +4,7 @@ namespace Dorveren.Security.Cryptography
 	{
 		public static byte[] ConvertToBytes(string data)
 		{
-			var encoding = new System.Text.ASCIIEncoding();
+			var encoding = new System.Text.UTF8Encoding();
 			return encoding.GetBytes(data);
 		}
 	}

@@ -19,6 +19,7 @@ namespace Dorveren.Security.Cryptography.Tests
 			Assert.Equal("900150983CD24FB0D6963F7D28E17F72", hash);
 			Assert.True(manager.Verify("abc", hash));
 			Assert.False(manager.Verify("abd", hash));
+			Assert.Equal("49C5F675B49037B6044B803AC9D1A6D7", manager.Generate("Grüße"));
 		}
 
 		[Fact]
