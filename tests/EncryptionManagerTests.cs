@@ -8,6 +8,8 @@ namespace Dorveren.Security.Cryptography.Tests
 	public class EncryptionManagerTests
 	{
 		const string Text = "A text of more than thirty-two characters, so RSA splits it in three blocks.";
+		// the smiley stands across RSA's 32-character block boundary
+		const string NonAsciiText = "Grüße für 5 € und ein Lächeln: \U0001F600";
 
 		public interface IOtherEncryptionAlgorithm : IEncryptionAlgorithm
 		{
@@ -25,6 +27,7 @@ namespace Dorveren.Security.Cryptography.Tests
 			Assert.Equal(3, encrypted.Split(new[] { "|||" }, StringSplitOptions.None).Length);
 			Assert.Equal(Text, manager.Decrypt(encrypted));
 			Assert.Equal("not encrypted", manager.Decrypt("not encrypted"));
+			Assert.Equal(NonAsciiText, manager.Decrypt(manager.Encrypt(NonAsciiText)));
 		}
 
 		[Fact]

@@ -69,12 +69,12 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 
 			while (data.Length > BlockSize)
 			{
-				block = data.Substring(0, BlockSize);
-				data = data.Substring(BlockSize);
+				block = data.Substring(0, char.IsHighSurrogate(data[BlockSize - 1]) ? BlockSize - 1 : BlockSize);
+				data = data.Substring(block.Length);
 
-				blocks.Add(Encoding.ASCII.GetBytes(block));
+				blocks.Add(Encoding.UTF8.GetBytes(block));
 			}
-			blocks.Add(Encoding.ASCII.GetBytes(data));
+			blocks.Add(Encoding.UTF8.GetBytes(data));
 
 			if (encryptedPrefix)
 			{
@@ -150,7 +150,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 			{
 				encryptedBuffer = Convert.FromBase64String(eb);
 				buffer = rsaProvider.Decrypt(encryptedBuffer, true);
-				block = Encoding.ASCII.GetString(buffer);
+				block = Encoding.UTF8.GetString(buffer);
 				decryptedData.Append(block);
 			}
 			
