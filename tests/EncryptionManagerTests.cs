@@ -58,6 +58,7 @@ namespace Dorveren.Security.Cryptography.Tests
 			string encrypted = manager.Encrypt(Text);
 
 			Assert.Equal(Text, manager.Decrypt(encrypted));
+			Assert.Equal(NonAsciiText, manager.Decrypt(manager.Encrypt(NonAsciiText)));
 
 			manager.Algorithm.KeySeed = 2048;
 			Assert.NotEqual(encrypted, manager.Encrypt(Text));

@@ -2,6 +2,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 {
 	using System;
 	using System.IO;
+	using System.Text;
 	using System.Security.Cryptography;
 
 	public class TripleDESEncryption : IEncryptionAlgorithm
@@ -77,12 +78,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 		{
 			byte[] desKey = GetKey(keySeed);
 			byte[] desIV = GetIV(keySeed);
-			int len = data.Length;
-			byte[] input = new byte[len];
-			for (int i = 0; i < len; i++)
-			{
-				input[i] = (byte)data[i];
-			}
+			byte[] input = Encoding.UTF8.GetBytes(data);
 
 			byte[] resultByte = EncryptData(input, desKey, desIV);
 			return ByteToString(resultByte);
@@ -95,11 +91,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 			byte[] desIV = GetIV(keySeed);
 
 			byte[] input = StringToByte(encryptedData);
-			foreach (byte b in DecryptData(input, desKey, desIV))
-			{
-				char c = (char)b;
-				result += c;
-			}
+			result = Encoding.UTF8.GetString(DecryptData(input, desKey, desIV));
 
 			return result;
 		}
