@@ -13,7 +13,7 @@ namespace Dorveren.Security.Cryptography
 			Type interfaceType = typeof(IEncryptionAlgorithm);
 			if (type.IsClass)
 			{
-				_algorithm = (IEncryptionAlgorithm)Activator.CreateInstance<T>();
+				_algorithm = Activator.CreateInstance<T>();
 				return;
 			}
 			else if (type.IsInterface && type.FullName == interfaceType.FullName)

@@ -13,7 +13,7 @@ namespace Dorveren.Security.Cryptography
 			Type interfaceType = typeof (IHashAlgorithm);
 			if (type.IsClass)
 			{
-				_algorithm = (IHashAlgorithm) Activator.CreateInstance<T>();
+				_algorithm = Activator.CreateInstance<T>();
 				return;
 			}
 			else if (type.IsInterface && type.FullName == interfaceType.FullName)
