@@ -86,40 +86,33 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 
 		public string Decrypt(string encryptedData, uint keySeed)
 		{
-			string result = null;
 			byte[] desKey = GetKey(keySeed);
 			byte[] desIV = GetIV(keySeed);
 
 			byte[] input = StringToByte(encryptedData);
-			result = Encoding.UTF8.GetString(DecryptData(input, desKey, desIV));
-
-			return result;
+			return Encoding.UTF8.GetString(DecryptData(input, desKey, desIV));
 		}
 
 		private byte[] EncryptData(byte[] input, byte[] desKey, byte[] desIV)
 		{
-			byte[] result = null;
 			MemoryStream ms = new MemoryStream();
 			TripleDESCryptoServiceProvider tDESProvider = new TripleDESCryptoServiceProvider();
 			CryptoStream cs = new CryptoStream(ms, tDESProvider.CreateEncryptor(desKey, desIV), CryptoStreamMode.Write);
 			cs.Write(input, 0, input.Length);
 			cs.Close();
 
-			result = ms.ToArray();
-			return result;
+			return ms.ToArray();
 		}
 
 		private byte[] DecryptData(byte[] input, byte[] desKey, byte[] desIV)
 		{
-			byte[] result = null;
 			MemoryStream ms = new MemoryStream();
 			TripleDESCryptoServiceProvider tDESProvider = new TripleDESCryptoServiceProvider();
 			CryptoStream cs = new CryptoStream(ms, tDESProvider.CreateDecryptor(desKey, desIV), CryptoStreamMode.Write);
 			cs.Write(input, 0, input.Length);
 			cs.Close();
 
-			result = ms.ToArray();
-			return result;
+			return ms.ToArray();
 		}
 
 		private byte[] GetKey(uint keySeed)
@@ -140,8 +133,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 			}
 
 			j += 4;
-			int length = key.Length;
-			for (int i = 0; i < length; i++)
+			for (int i = 0; i < key.Length; i++)
 			{
 				result[i + j] = (byte)key[i];
 			}
@@ -184,30 +176,26 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 
 		string ByteToString(byte[] myByte)
 		{
-			string ret = null;
 			try
 			{
-				ret = System.Convert.ToBase64String(myByte, 0, myByte.Length);
+				return System.Convert.ToBase64String(myByte, 0, myByte.Length);
 			}
 			catch (System.ArgumentNullException)
 			{
 				return null;
 			}
-			return ret;
 		}
 
 		byte[] StringToByte(string myString)
 		{
-			byte[] ret = null;
 			try
 			{
-				ret = System.Convert.FromBase64String(myString);
+				return System.Convert.FromBase64String(myString);
 			}
 			catch (System.ArgumentNullException)
 			{
 				return null;
 			}
-			return ret;
 		}
 		#endregion
 	}

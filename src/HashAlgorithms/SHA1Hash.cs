@@ -13,8 +13,7 @@ namespace Dorveren.Security.Cryptography.HashAlgorithms
 			var buffer = ConvertToBytes(data);
 			var hash = new SHA1CryptoServiceProvider();
 			var hashedData = hash.ComputeHash(buffer);
-			var result = Convert.ToBase64String(hashedData);
-			return result;
+			return Convert.ToBase64String(hashedData);
 		}
 
 		byte[] ConvertToBytes(string data)
