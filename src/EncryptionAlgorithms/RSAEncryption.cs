@@ -189,18 +189,18 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 					stringReader = new StringReader(configuration);
 
 					xmlReader = XmlReader.Create(stringReader);
-					string s = "";
+					string rsaKey = "";
 					while (xmlReader.Read())
 					{
 						if (xmlReader.Name == "RSAKeyValue" && xmlReader.NodeType.Equals(XmlNodeType.Element))
 						{
-							s = xmlReader.ReadOuterXml();
+							rsaKey = xmlReader.ReadOuterXml();
 							break;
 						}
 					}
-					if (!string.IsNullOrEmpty(s))
+					if (!string.IsNullOrEmpty(rsaKey))
 					{
-						_rsaKey = s;
+						_rsaKey = rsaKey;
 					}
 				}
 				finally

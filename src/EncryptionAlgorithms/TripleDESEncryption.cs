@@ -118,7 +118,7 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 		private byte[] GetKey(uint keySeed)
 		{
 			string prefix = this.KeyPrefix;
-			string key = this.KeySuffix;
+			string suffix = this.KeySuffix;
 			byte[] result = new byte[24];
 			for (int i = 0; i < prefix.Length; i++)
 			{
@@ -133,9 +133,9 @@ namespace Dorveren.Security.Cryptography.EncryptionAlgorithms
 			}
 
 			j += 4;
-			for (int i = 0; i < key.Length; i++)
+			for (int i = 0; i < suffix.Length; i++)
 			{
-				result[i + j] = (byte)key[i];
+				result[i + j] = (byte)suffix[i];
 			}
 
 			return result;

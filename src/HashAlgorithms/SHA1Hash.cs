@@ -11,8 +11,8 @@ namespace Dorveren.Security.Cryptography.HashAlgorithms
 		public string Generate(string data)
 		{
 			var buffer = ConvertToBytes(data);
-			var hash = new SHA1CryptoServiceProvider();
-			var hashedData = hash.ComputeHash(buffer);
+			var sha1Provider = new SHA1CryptoServiceProvider();
+			var hashedData = sha1Provider.ComputeHash(buffer);
 			return Convert.ToBase64String(hashedData);
 		}
 
